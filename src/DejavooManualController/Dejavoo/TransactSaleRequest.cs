@@ -10,7 +10,7 @@ using OpenObserveLogger;
 
 public class TransactSaleRequest
 {
-    private readonly string EndpointUrl = ProductionURL;
+    private readonly string EndpointUrl = Environment.GetEnvironmentVariable("IPOS_TRANSACT_URL") ?? ProductionURL;
     private readonly HttpClient _httpClient;
     public const string SandBoxURL =
         "https://payment.ipospays.tech/api/v1/iposTransact";
