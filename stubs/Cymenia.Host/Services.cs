@@ -31,12 +31,9 @@ namespace Cymenia.Services
 
         public IProgramSetting ReadGlobalSetting(string settingName)
         {
-            lock (_globalSettings)
-            {
-                if (!_globalSettings.TryGetValue(settingName, out var setting))
-                    _globalSettings[settingName] = setting = new ProgramSetting { Name = settingName };
-                return setting;
-            }
+            if (!_globalSettings.TryGetValue(settingName, out var setting))
+                _globalSettings[settingName] = setting = new ProgramSetting { Name = settingName };
+            return setting;
         }
     }
 }
