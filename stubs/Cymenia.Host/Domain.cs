@@ -53,7 +53,6 @@ namespace Cymenia.Domain.Models.Settings
 
     public class ProgramSetting : IProgramSetting
     {
-        public string Name { get; set; }
         public string StringValue { get; set; }
     }
 }

@@ -32,7 +32,7 @@ namespace Cymenia.Services
         public IProgramSetting ReadGlobalSetting(string settingName)
         {
             if (!_globalSettings.TryGetValue(settingName, out var setting))
-                _globalSettings[settingName] = setting = new ProgramSetting { Name = settingName };
+                _globalSettings[settingName] = setting = new ProgramSetting();
             return setting;
         }
     }
