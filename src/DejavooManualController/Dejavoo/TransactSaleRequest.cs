@@ -30,8 +30,8 @@ public class TransactSaleRequest
           baseUrl: "https://oo.logs.example",
           organization: "posorg",
           stream: "dejavoo_manual",
-          username: "user@mail.example",
-          password: "<PASSWORD>"
+          username: Environment.GetEnvironmentVariable("OPENOBSERVE_USERNAME"),
+          password: Environment.GetEnvironmentVariable("OPENOBSERVE_PASSWORD")
       );
     }
 

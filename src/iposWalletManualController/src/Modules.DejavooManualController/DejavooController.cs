@@ -63,8 +63,8 @@ namespace Cymenia.Modules.DejavooManualController
             "https://logs.example",
             "vendor-org",
             "dejavoo_manual",
-            "logger@logs.example",
-            "YOUR_LOG_PASSWORD"
+            Environment.GetEnvironmentVariable("OPENOBSERVE_USERNAME"),
+            Environment.GetEnvironmentVariable("OPENOBSERVE_PASSWORD")
         );
 
 
