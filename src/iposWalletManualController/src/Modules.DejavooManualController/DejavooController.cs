@@ -199,6 +199,7 @@ namespace Cymenia.Modules.DejavooManualController
     
           public void TransactionProgress(ChromiumWebBrowser browser, Action complete)
           {
+              var paymentResult = _paymentControllerResult;
               _ = Task.Run(() =>
               {
                   try
@@ -225,13 +226,14 @@ namespace Cymenia.Modules.DejavooManualController
                       
                       browser.Dispatcher.Invoke(() =>
                       {
-                          browser.Address =   "https://payments.example/?token=" + token + dark + "&amount=" + processAmount.ToString();
+                          browser.Address =   "https://payments.example/?token=" + token + dark + "&amount=" + processAmount.ToString(System.Globalization.CultureInfo.InvariantCulture);
                       });
               
  
                       if (!pageLoaded.Wait(20000))
                       {
                           Console.WriteLine("Sayfa yüklenemedi (timeout)");
+                          paymentResult.ErrorMessage = "Payment page could not be loaded (timeout)";
                           complete(); 
                           return;
                       }
@@ -325,11 +327,13 @@ namespace Cymenia.Modules.DejavooManualController
                           System.Threading.Thread.Sleep(500);
                       }
               
+                      paymentResult.ErrorMessage = "Payment page timed out";
                       complete();
                   }
                   catch (Exception ex)
                   {
                       Console.WriteLine("Hata: " + ex.Message);
+                      paymentResult.ErrorMessage = ex.Message;
                       complete();     
                   }
               });
