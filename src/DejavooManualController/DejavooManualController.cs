@@ -179,7 +179,7 @@ namespace Cymenia.Modules.DejavooManualController
                 
                 
                 
-                JObject paymentDatas = new JObject(
+                JObject paymentData = new JObject(
                  new JProperty("TransactionReferenceId", D_transactionReferenceId),
                  new JProperty("TransactionId", D_transactionId),
                  new JProperty("TransactionNumber", D_transactionNumber),
@@ -188,7 +188,7 @@ namespace Cymenia.Modules.DejavooManualController
                  new JProperty("ResponseApprovalCode", D_responseApprovalCode),
                  new JProperty("RRN", D_RRN)
               );
-              _paymentControllerResult.PaymentData = paymentDatas.ToString();
+              _paymentControllerResult.PaymentData = paymentData.ToString();
               return _paymentControllerResult;
             }
 
@@ -266,12 +266,11 @@ namespace Cymenia.Modules.DejavooManualController
                                                    string ecomToken = _settings.GSettings.EcomToken;
                                                    string referenceIdGuid = GenerateNumericGuid(18);
                                            
-                                                   string saleMessage = parts[1];
-                                                   string saleRespoonseString = parts[2];
+                                                   string paymentTokenId = parts[1];
+                                                   string zip = parts[2];
                                                    var transactSale = new TransactSaleRequest();
-                                                   double temAmount = Convert.ToDouble(processAmount*100);
-                                                   string amountNew = temAmount.ToString().Replace(",",".");
-                                                   IposTransactResponse response = transactSale.SendRequest(tpn, referenceIdGuid, saleMessage, saleRespoonseString,  amountNew, licenseEmail, ecomToken);
+                                                   string amountInCents = Convert.ToDouble(processAmount*100).ToString().Replace(",",".");
+                                                   IposTransactResponse response = transactSale.SendRequest(tpn, referenceIdGuid, paymentTokenId, zip,  amountInCents, licenseEmail, ecomToken);
                                                    _logClient.SendLogAsync("INFO","Manual Sale Finished " + response.IsSuccessful.ToString() , licenseEmail);
                                                    
                                                    if(response.IsSuccessful)
