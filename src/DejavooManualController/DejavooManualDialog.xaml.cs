@@ -40,8 +40,8 @@ namespace Cymenia.Modules.DejavooManualController
 
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
-            var action = (DataContext as DejavooManualViewModel);
-            if (action.DisplayProgress)
+            var viewModel = DataContext as DejavooManualViewModel;
+            if (viewModel.DisplayProgress)
             return;
          
             Close();
@@ -58,8 +58,8 @@ namespace Cymenia.Modules.DejavooManualController
         {
             CreateBrowser();
             
-            var action = (DataContext as DejavooManualViewModel) ;
-            action.OnProgress("");
+            var viewModel = DataContext as DejavooManualViewModel;
+            viewModel.OnProgress("");
         }
     }
 }

@@ -71,8 +71,7 @@ public class TransactSaleRequest
         Console.WriteLine("Sending Sale Request: " + JsonConvert.SerializeObject(requestObj, Formatting.Indented));
         try
         {
-            var resultTask = Task.Run(() => SendAsync(token, requestObj, licenseEmail)).GetAwaiter();
-            return resultTask.GetResult();
+            return Task.Run(() => SendAsync(token, requestObj, licenseEmail)).GetAwaiter().GetResult();
         }
         catch (AggregateException ex)
         {
